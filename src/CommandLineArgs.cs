@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+
+namespace FbFile
+{
+    internal sealed class CommandLineArgs
+    {
+        internal string InputFileName;
+        internal string InputPath;
+        internal string OutputFileName;
+        internal string OutputPath;
+        internal ModeTool Mode;
+
+        internal CommandLineArgs()
+        {
+        }
+
+        /// <summary>
+        /// Only the text before the first ':' in the first argument selects the mode; the rest of
+        /// that argument is ignored.
+        /// </summary>
+        internal static CommandLineArgs FromListArgs(string[] args)
+        {
+            var args1 = new CommandLineArgs();
+            string[] strArray = args[0].Split(new char[1]
+            {
+                ':'
+            }, 2);
+            switch (strArray[0])
+            {
+                case "-h":
+                case "--help":
+                case "/?":
+                case "/h":
+                case "/help":
+                    // Help goes through the pack parser too, so it still demands two more
+                    // arguments or throws.
+                    _SetParamPack(args1, args);
+                    args1.Mode = ModeTool.help;
+                    break;
+                case "pack":
+                    _SetParamPack(args1, args);
+                    args1.Mode = ModeTool.pack;
+                    break;
+                case "unpack":
+                    _SetParam_Unpack(args1, args);
+                    args1.Mode = ModeTool.unpack;
+                    break;
+                default:
+                    return null;
+            }
+            return args1;
+        }
+
+        /// <summary>
+        /// Requires an input and an output name; with fewer than three arguments it throws before
+        /// any mode is set.
+        /// </summary>
+        private static void _SetParamPack(CommandLineArgs args, string[] str)
+        {
+            if (str.Length > 1)
+            {
+                args.InputFileName = string.IsNullOrEmpty(str[1]) ? (string)null : str[1];
+                args.InputPath = Path.GetDirectoryName(str[1]);
+                if (str.Length > 2)
+                {
+                    args.OutputFileName = string.IsNullOrEmpty(str[2]) ? (string)null : str[2];
+                    args.OutputPath = Path.GetDirectoryName(str[2]);
+                }
+                else
+                    throw new Exception(" E: Not enough parameter.");
+            }
+            else
+                throw new Exception(" E: Not enough parameter.");
+        }
+
+        /// <summary>
+        /// Assumes at least two arguments; a bare "unpack" throws an index exception. With no
+        /// output folder the input's folder is used.
+        /// </summary>
+        private static void _SetParam_Unpack(CommandLineArgs args, string[] str)
+        {
+            args.InputFileName = string.IsNullOrEmpty(str[1]) ? (string)null : str[1];
+            if (str.Length > 2)
+                args.OutputPath = string.IsNullOrEmpty(str[2]) ? Path.GetDirectoryName(args.InputFileName) : str[2];
+            else
+                args.OutputPath = Path.GetDirectoryName(args.InputFileName);
+        }
+    }
+}

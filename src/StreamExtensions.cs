@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using FbFile.Core;
+
+namespace FbFile
+{
+    internal static class StreamExtensions
+    {
+        public static int _bufferLength = 134217728;
+
+        public static void CopyData(this Stream srcStream, Stream destStream, ulong length)
+        {
+            srcStream.CopyData(destStream, length, 4096);
+        }
+
+        public static void CopyData(this Stream srcStream, Stream destStream, ulong length, int bufferSize)
+        {
+            // A zero length throws instead of copying nothing.
+            if (length <= 0UL)
+                throw new ArgumentException();
+            if (bufferSize <= 0)
+                throw new ArgumentException();
+            var buffer1 = new byte[bufferSize];
+            // Copies whole buffers, then the remainder; e.g. 10000 bytes with 4096 gives two full
+            // reads and 1808. A short Read makes the total shorter without error.
+            ulong num = length / (uint)buffer1.Length;
+            for (uint index = 0; (long)index < (long)num; ++index)
+                destStream.Write(buffer1, 0, srcStream.Read(buffer1, 0, buffer1.Length));
+            destStream.Write(buffer1, 0, srcStream.Read(buffer1, 0, (int)(length % (ulong)buffer1.Length)));
+        }
+
+        public static void CopyData(this Stream srcStream, Stream destStream, ulong length, int offset, int bufferSize)
+        {
+            if (length <= 0UL)
+                throw new ArgumentException();
+            if (bufferSize <= 0)
+                throw new ArgumentException();
+            var buffer1 = new byte[bufferSize];
+            ulong num = length / (uint)buffer1.Length;
+            for (uint index = 0; (long)index < (long)num; ++index)
+                destStream.Write(buffer1, 0, srcStream.Read(buffer1, 0, buffer1.Length));
+            destStream.Write(buffer1, 0, srcStream.Read(buffer1, 0, (int)(length % (ulong)buffer1.Length)));
+        }
+
+        public static long CopyDecompress(this Stream srcStream, Stream destStream, ulong length)
+        {
+            if (length <= 0UL)
+                throw new ArgumentException();
+            long num = 0;
+            CompressType compressType = FileHelper.GetCompessType(new BinaryReader(srcStream).ReadUInt16());
+            // Steps back over the two peeked bytes so the copy includes the compression signature.
+            srcStream.Position -= 2L;
+            switch (compressType)
+            {
+                case CompressType.none:
+                    srcStream.CopyData(destStream, length);
+                    break;
+                // A bzip source is neither copied nor decompressed, and returns 0.
+                case CompressType.bzip:
+                    break;
+                case CompressType.gzip:
+                    num = srcStream.CopyGzipDecomp(destStream, length, _bufferLength);
+                    break;
+                default:
+                    srcStream.CopyData(destStream, length);
+                    break;
+            }
+            return num;
+        }
+
+        public static long CopyCompress(this Stream srcStream, Stream destStream, ulong length, CompressType type)
+        {
+            if (length <= 0UL)
+                throw new ArgumentException();
+            long num = 0;
+            switch (type)
+            {
+                case CompressType.none:
+                    srcStream.CopyData(destStream, length);
+                    num = (long)length;
+                    break;
+                case CompressType.gzip:
+                    num = srcStream.CopyGzipCompress(destStream, length, _bufferLength);
+                    break;
+            }
+            return num;
+        }
+
+        public static long CopyGzipDecomp(this Stream srcStream, Stream destStream, ulong length, int bufferSize)
+        {
+            if (length <= 0UL)
+                throw new ArgumentException();
+            if (bufferSize <= 0)
+                throw new ArgumentException();
+            // The whole compressed block is buffered in memory, so length must fit in an int.
+            var memoryStream1 = new MemoryStream((int)length);
+            srcStream.CopyData(memoryStream1, length, bufferSize);
+            memoryStream1.Position = 0L;
+            using (var gzipStream = new GZipStream(memoryStream1, CompressionMode.Decompress, false))
+                gzipStream.CopyTo(destStream);
+            // Returns the destination's total length, not just the bytes added by this call.
+            return destStream.Length;
+        }
+
+        public static long CopyGzipCompress(this Stream srcStream, Stream destStream, ulong length, int bufferSize)
+        {
+            if (length <= 0UL)
+                throw new ArgumentException();
+            if (bufferSize <= 0)
+                throw new ArgumentException();
+            var buffer = new byte[bufferSize];
+            var memoryStream1 = new MemoryStream();
+            ulong num1 = length / (ulong)buffer.Length;
+            for (ulong index = 0; index < num1; ++index)
+                memoryStream1.Write(buffer, 0, srcStream.Read(buffer, 0, buffer.Length));
+            memoryStream1.Write(buffer, 0, srcStream.Read(buffer, 0, (int)(length % (ulong)buffer.Length)));
+            memoryStream1.Position = 0L;
+            long position = destStream.Position;
+            // leaveOpen is true so the destination survives disposing the GZipStream, which
+            // flushes the compressed tail before the size is measured.
+            using (var gzipStream = new GZipStream(destStream, CompressionMode.Compress, true))
+                memoryStream1.CopyTo(gzipStream);
+            long num2 = destStream.Position - position;
+            return num2;
+        }
+    }
+}
