@@ -33,9 +33,7 @@ namespace FbFile
                 case "/?":
                 case "/h":
                 case "/help":
-                    // Help goes through the pack parser too, so it still demands two more
-                    // arguments or throws.
-                    _SetParamPack(args1, args);
+                    // Help takes no further arguments; any that follow are ignored.
                     args1.Mode = ModeTool.help;
                     break;
                 case "pack":

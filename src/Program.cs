@@ -20,8 +20,8 @@ namespace FbFile
             DateTime now = DateTime.Now;
             try
             {
-                // Help is shown without parsing only when no arguments are given.
-                if (!_ParseArgs(args))
+                // Help is shown when no arguments are given or the first one is a help key.
+                if (!_ParseArgs(args) || _currentArgs.Mode == ModeTool.help)
                     _ShowHelp();
                 else
                     _Execute(_currentArgs);
@@ -59,8 +59,6 @@ namespace FbFile
             // The input file name is preferred; the output name is checked only when no input name
             // was given.
             string fileName = string.IsNullOrEmpty(args.InputFileName) ? (string.IsNullOrEmpty(args.OutputFileName) ? (string)null : args.OutputFileName) : args.InputFileName;
-            // Even the help mode needs an existing file here, since this check runs before the
-            // mode switch.
             if (File.Exists(fileName))
             {
                 string _dir = Path.Combine(args.OutputPath);
@@ -124,7 +122,7 @@ namespace FbFile
                 _currentAppImage = FbImageFile.FromStream(new BinaryReader(fileStream));
                 if (_currentAppImage != null)
                 {
-                    using (var fileStream2 = new FileStream(Path.Combine(_dir, fileName), FileMode.Create, FileAccess.Write, FileShare.Write))
+                    using (var fileStream2 = new FileStream(Path.Combine(_dir, fileName), FileMode.Create, FileAccess.Write, FileShare.None))
                     {
                         // Copies ImgSize bytes starting right after the secure-image header, so
                         // the payload keeps its original file name in the output folder.

@@ -59,12 +59,12 @@ namespace FbFile.Core
       // ImgVersion; any other version leaves those fields at zero.
       if ((int) _ver == 1)
       {
-        secImgHeader2.ImgLength = _reader.ReadUInt32();
+        secImgHeader2.ImageLength = secImgHeader2.ImgLength = _reader.ReadUInt32();
         secImgHeader2.ImgOffset = _reader.ReadUInt32();
         secImgHeader2.ExtMagic = _reader.ReadUInt32();
         secImgHeader2.ExtMagic2 = _reader.ReadUInt32();
         secImgHeader2.SignOffset = _reader.ReadUInt32();
-        secImgHeader2.SignLength = _reader.ReadUInt32();
+        secImgHeader2.SigLength = secImgHeader2.SignLength = _reader.ReadUInt32();
       }
       else if ((int) _ver == 2)
       {
