@@ -23,11 +23,13 @@ namespace FbFile
                 throw new ArgumentException();
             var buffer1 = new byte[bufferSize];
             // Copies whole buffers, then the remainder; e.g. 10000 bytes with 4096 gives two full
-            // reads and 1808. A short Read makes the total shorter without error.
+            // reads and 1808. Each read waits for its full count, so only the source's end makes the
+            // total shorter.
             ulong num = length / (uint)buffer1.Length;
             for (uint index = 0; (long)index < (long)num; ++index)
-                destStream.Write(buffer1, 0, srcStream.Read(buffer1, 0, buffer1.Length));
-            destStream.Write(buffer1, 0, srcStream.Read(buffer1, 0, (int)(length % (ulong)buffer1.Length)));
+                destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1, buffer1.Length, false));
+            int rest = (int)(length % (ulong)buffer1.Length);
+            destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1.AsSpan(0, rest), rest, false));
         }
 
         public static void CopyData(this Stream srcStream, Stream destStream, ulong length, int offset, int bufferSize)
@@ -39,8 +41,9 @@ namespace FbFile
             var buffer1 = new byte[bufferSize];
             ulong num = length / (uint)buffer1.Length;
             for (uint index = 0; (long)index < (long)num; ++index)
-                destStream.Write(buffer1, 0, srcStream.Read(buffer1, 0, buffer1.Length));
-            destStream.Write(buffer1, 0, srcStream.Read(buffer1, 0, (int)(length % (ulong)buffer1.Length)));
+                destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1, buffer1.Length, false));
+            int rest = (int)(length % (ulong)buffer1.Length);
+            destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1.AsSpan(0, rest), rest, false));
         }
 
         public static long CopyDecompress(this Stream srcStream, Stream destStream, ulong length)
@@ -55,6 +58,7 @@ namespace FbFile
             {
                 case CompressType.none:
                     srcStream.CopyData(destStream, length);
+                    num = (long)length;
                     break;
                 // A bzip source is neither copied nor decompressed, and returns 0.
                 case CompressType.bzip:
@@ -113,8 +117,9 @@ namespace FbFile
             var memoryStream1 = new MemoryStream();
             ulong num1 = length / (ulong)buffer.Length;
             for (ulong index = 0; index < num1; ++index)
-                memoryStream1.Write(buffer, 0, srcStream.Read(buffer, 0, buffer.Length));
-            memoryStream1.Write(buffer, 0, srcStream.Read(buffer, 0, (int)(length % (ulong)buffer.Length)));
+                memoryStream1.Write(buffer, 0, srcStream.ReadAtLeast(buffer, buffer.Length, false));
+            int rest = (int)(length % (ulong)buffer.Length);
+            memoryStream1.Write(buffer, 0, srcStream.ReadAtLeast(buffer.AsSpan(0, rest), rest, false));
             memoryStream1.Position = 0L;
             long position = destStream.Position;
             // leaveOpen is true so the destination survives disposing the GZipStream, which

@@ -23,5 +23,15 @@ namespace FbFile.Core
             obj.HashData = _reader.ReadBytes((Int32)SignExtension.SignSize[(Int32)obj.SigType] + SignExtension.HashSize[(Int32)obj.HashType]);
             return obj;
         }
+
+        internal void ToStream(BinaryWriter writer)
+        {
+            writer.Write((UInt32)SigType);
+            writer.Write((UInt32)HashType);
+            writer.Write(AuthOffset);
+            writer.Write(AuthLen);
+            // HashData must hold the signature and hash lengths from the tables or the write throws.
+            writer.Write(HashData, 0, (Int32)SignExtension.SignSize[(Int32)SigType] + SignExtension.HashSize[(Int32)HashType]);
+        }
     }
 }

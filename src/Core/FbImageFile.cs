@@ -47,12 +47,12 @@ namespace FbFile.Core
         this.FbImageHeader.FbHeader0.ImgSize = this.FbImageHeader.FbHeader1.ImgSize = (ulong) _inStream.Length;
         this.FbImageHeader.FbHeader0.PartName = this.FbImageHeader.FbHeader1.PartName = fileName;
         // Header writes go into a fixed 16384-byte buffer, so unwritten bytes stay zero.
-        this.FbImageHeader.ToStream(binaryWriter, _inStream);
+        this.FbImageHeader.ToStream(binaryWriter, (Stream) _fileStream);
         output.Position = 0L;
         output.CopyTo(_writer.BaseStream);
       }
-      // The input is rewound only to be safe; the secure-image bytes come from the memory buffer.
-      _inStream.Position = 0L;
+      // The header hashed the secure image to its end, so it is rewound before it is copied out.
+      _fileStream.Position = 0L;
       _fileStream.CopyTo(_writer.BaseStream);
     }
   }

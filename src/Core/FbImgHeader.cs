@@ -41,7 +41,7 @@ namespace FbFile.Core
         return (FbImgHeader) null;
       imgHeader.FbHeaderVersion = _reader.ReadUInt32();
       imgHeader.HashCount = _reader.ReadUInt32();
-      imgHeader.ChunkSize = _reader.ReadUInt32();
+      imgHeader.ChunkSize = FileHelper.ReadReversalValue<uint>(_reader);
       imgHeader.PartName = Encoding.ASCII.GetString(_reader.ReadBytes(32), 0, 32).Trim(new char[1]
       {
         char.MinValue
@@ -67,16 +67,19 @@ namespace FbFile.Core
       _writer.Write(this._magicFbImg);
       _writer.Write(this.FbHeaderVersion);
       _writer.Write(this.HashCount);
-      // ChunkSize is written byte-reversed while the other words are little-endian.
+      // ChunkSize is written byte-reversed while the other words are little-endian; FromStream
+      // reverses it back.
       _writer.Write(FileHelper.WriteReversalValue<uint>(this.ChunkSize));
       long position = _writer.BaseStream.Position;
       // The name bytes are written raw and the position then jumps to 32 bytes past the field
       // start; a name over 32 bytes would run into the size field and then be overwritten.
       _writer.Write(Encoding.ASCII.GetBytes(this.PartName));
       _writer.BaseStream.Position = 32L + position;
-      _writer.Write(this.ImgSize);
-      // Always writes ImgSize as 8 bytes, so a version-1 header written here would not match the
-      // layout FromStream expects.
+      // Version 1 stores the size in 4 bytes, version 2 in 8, as FromStream reads them.
+      if ((int) this.FbHeaderVersion == 1)
+        _writer.Write((uint) this.ImgSize);
+      else
+        _writer.Write(this.ImgSize);
       _writer.Write(this.Rezerv, 0, (int) this.FbHeaderVersion == 1 ? 12 : 8);
     }
   }

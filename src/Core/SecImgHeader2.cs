@@ -83,9 +83,9 @@ namespace FbFile.Core
     {
       _writer.Write(this._magicSecImg);
       long position = _writer.BaseStream.Position;
-      // BinaryWriter.Write(string) emits a length-prefixed string, so the position is reset to
-      // keep the name field exactly 32 bytes after the magic.
-      _writer.Write(this.CustName);
+      // The name bytes are written raw, with no length prefix, and the position is reset to keep
+      // the name field exactly 32 bytes after the magic.
+      _writer.Write(Encoding.ASCII.GetBytes(this.CustName));
       _writer.BaseStream.Position = 32L + position;
       _writer.Write((uint) this.ImgVersion);
       _writer.Write(this.SigLength);

@@ -80,10 +80,11 @@ namespace FbFile.Core
                 case ExtHeaderType.Hash_Only: (ExtObject as ExtHashOnly).ToStream(_writer); break;
                 case ExtHeaderType.Hash_Only_64: (ExtObject as ExtHashOnly64).ToStream(_writer); break;
                 case ExtHeaderType.Sparse: (ExtObject as ExtSparse).ToStream(_writer); break;
-                case ExtHeaderType.Hash_Sig: break;
+                case ExtHeaderType.Hash_Sig: (ExtObject as ExtHashSig).ToStream(_writer); break;
 
 
-                case ExtHeaderType.End_Mark: (ExtObject as ExtEndMark).ToStream(_writer); break;
+                // The end mark has no body: the magic and type above are the whole record.
+                case ExtHeaderType.End_Mark: break;
                 default: break;
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using FbFile.Core;
 using Xunit;
 
@@ -135,6 +136,9 @@ namespace FbFile.Tests
             Assert.Equal(5000UL, BitConverter.ToUInt64(image, 48));
             Assert.Equal(0x53535353u, BitConverter.ToUInt32(image, 16384));
             Assert.Equal(input, image.Skip(16448).ToArray());
+            // The header holds the secure image's SHA-1, and its chunk size reads back as written.
+            Assert.Equal(SHA1.HashData(image.Skip(16384).ToArray()), image.Skip(320).Take(20).ToArray());
+            Assert.Equal(8195u, FbImageFile.FromStream(new BinaryReader(new MemoryStream(image))).FbImageHeader.FbHeader0.ChunkSize);
         }
 
         [Fact]
