@@ -58,11 +58,11 @@ namespace FbFile
         {
             if (str.Length > 1)
             {
-                args.InputFileName = string.IsNullOrEmpty(str[1]) ? (string)null : str[1];
+                args.InputFileName = string.IsNullOrEmpty(str[1]) ? null : str[1];
                 args.InputPath = Path.GetDirectoryName(str[1]);
                 if (str.Length > 2)
                 {
-                    args.OutputFileName = string.IsNullOrEmpty(str[2]) ? (string)null : str[2];
+                    args.OutputFileName = string.IsNullOrEmpty(str[2]) ? null : str[2];
                     args.OutputPath = Path.GetDirectoryName(str[2]);
                 }
                 else
@@ -78,7 +78,7 @@ namespace FbFile
         /// </summary>
         private static void _SetParam_Unpack(CommandLineArgs args, string[] str)
         {
-            args.InputFileName = string.IsNullOrEmpty(str[1]) ? (string)null : str[1];
+            args.InputFileName = string.IsNullOrEmpty(str[1]) ? null : str[1];
             if (str.Length > 2)
                 args.OutputPath = string.IsNullOrEmpty(str[2]) ? Path.GetDirectoryName(args.InputFileName) : str[2];
             else

@@ -82,7 +82,7 @@ namespace FbFile
         {
             for (int index = 0; index < array.Length; ++index)
             {
-                Console.Write(string.Format("{0:X2}", (object)array[index]));
+                Console.Write(string.Format("{0:X2}", array[index]));
                 if (index % 4 == 3)
                     Console.Write(" ");
             }
@@ -149,7 +149,7 @@ namespace FbFile
             IntPtr num = Marshal.AllocHGlobal(cb);
             try
             {
-                Marshal.StructureToPtr((object)item, num, false);
+                Marshal.StructureToPtr(item, num, false);
                 Marshal.Copy(num, destination, 0, cb);
                 Marshal.Copy(Reversal(destination), 0, num, cb);
                 return (T)Marshal.PtrToStructure(num, typeof(T));

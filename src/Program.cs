@@ -58,7 +58,7 @@ namespace FbFile
         {
             // The input file name is preferred; the output name is checked only when no input name
             // was given.
-            string fileName = string.IsNullOrEmpty(args.InputFileName) ? (string.IsNullOrEmpty(args.OutputFileName) ? (string)null : args.OutputFileName) : args.InputFileName;
+            string fileName = string.IsNullOrEmpty(args.InputFileName) ? (string.IsNullOrEmpty(args.OutputFileName) ? null : args.OutputFileName) : args.InputFileName;
             if (File.Exists(fileName))
             {
                 string _dir = Path.Combine(args.OutputPath);
@@ -77,7 +77,7 @@ namespace FbFile
                 }
             }
             else
-                throw new Exception(string.Format(" E: File {0} not found.", (object)Path.GetFileName(args.InputFileName)));
+                throw new Exception(string.Format(" E: File {0} not found.", Path.GetFileName(args.InputFileName)));
         }
 
         private static void _PackImages(CommandLineArgs args)
@@ -103,13 +103,13 @@ namespace FbFile
                     // FileMode.Create truncates any existing output image.
                     using (var fileStream2 = new FileStream(Path.Combine(str, Path.GetFileName(args.OutputFileName)), FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                     {
-                        using (BinaryWriter binaryWriter = new BinaryWriter((Stream)fileStream2))
-                            _currentAppImage.ToStream(binaryWriter, (Stream)fileStream, Path.GetFileNameWithoutExtension(args.OutputFileName));
+                        using (BinaryWriter binaryWriter = new BinaryWriter(fileStream2))
+                            _currentAppImage.ToStream(binaryWriter, fileStream, Path.GetFileNameWithoutExtension(args.OutputFileName));
                     }
                 }
             }
             else
-                throw new Exception(string.Format(" E: File {0} not found.", (object)args.InputFileName));
+                throw new Exception(string.Format(" E: File {0} not found.", args.InputFileName));
         }
 
         private static void _UnpackImage(CommandLineArgs args, string _dir)
@@ -127,12 +127,12 @@ namespace FbFile
                         // Copies ImgSize bytes starting right after the secure-image header, so
                         // the payload keeps its original file name in the output folder.
                         fileStream.Position = _currentAppImage.FileImage.OffsetRawImage;
-                        fileStream.CopyData((Stream)fileStream2, _currentAppImage.FbImageHeader.FbHeader0.ImgSize);
+                        fileStream.CopyData(fileStream2, _currentAppImage.FbImageHeader.FbHeader0.ImgSize);
                     }
-                    Console.WriteLine(string.Format(" - FB-file {0} unpacked.", (object)Path.GetFileName(args.InputFileName)));
+                    Console.WriteLine(string.Format(" - FB-file {0} unpacked.", Path.GetFileName(args.InputFileName)));
                 }
                 else
-                    throw new Exception(string.Format(" E: File {0} is not Fb.", (object)Path.GetFileName(fileName)));
+                    throw new Exception(string.Format(" E: File {0} is not Fb.", Path.GetFileName(fileName)));
             }
         }
     }

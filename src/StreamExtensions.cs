@@ -26,7 +26,7 @@ namespace FbFile
             // reads and 1808. Each read waits for its full count, so only the source's end makes the
             // total shorter.
             ulong num = length / (uint)buffer1.Length;
-            for (uint index = 0; (long)index < (long)num; ++index)
+            for (uint index = 0; index < num; ++index)
                 destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1, buffer1.Length, false));
             int rest = (int)(length % (ulong)buffer1.Length);
             destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1.AsSpan(0, rest), rest, false));
@@ -40,7 +40,7 @@ namespace FbFile
                 throw new ArgumentException();
             var buffer1 = new byte[bufferSize];
             ulong num = length / (uint)buffer1.Length;
-            for (uint index = 0; (long)index < (long)num; ++index)
+            for (uint index = 0; index < num; ++index)
                 destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1, buffer1.Length, false));
             int rest = (int)(length % (ulong)buffer1.Length);
             destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1.AsSpan(0, rest), rest, false));

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using FbFile;
 
 namespace FbFile.Core
 {
@@ -23,7 +22,7 @@ namespace FbFile.Core
     {
       var imageFile = new FbImageFile();
       if ((imageFile.FbImageHeader = FbImageFileHeader.FromStream(_reader)) == null)
-        return (FbImageFile) null;
+        return null;
       imageFile.FileImage = SecImgFile.FromStream(_reader, imageFile.FbImageHeader.FbHeader0.FbHeaderVersion);
       return imageFile;
     }
@@ -33,21 +32,21 @@ namespace FbFile.Core
       // The secure image is built in memory first because its hash is needed in the header written
       // before it.
       var _fileStream = new MemoryStream();
-      this.FileImage.ToStream(new BinaryWriter((Stream) _fileStream), _inStream);
+      this.FileImage.ToStream(new BinaryWriter(_fileStream), _inStream);
       _inStream.Position = _fileStream.Position = 0L;
-      this.FbImageHeader.FbHash = FileHelper.HashSum(CryptoHashType.SHA1, (Stream) _fileStream);
+      this.FbImageHeader.FbHash = FileHelper.HashSum(CryptoHashType.SHA1, _fileStream);
       _inStream.Position = 0L;
       _fileStream.Position = 0L;
       byte[] buffer = new byte[this._headerSize];
       var output = new MemoryStream(buffer);
-      using (var binaryWriter = new BinaryWriter((Stream) output))
+      using (var binaryWriter = new BinaryWriter(output))
       {
         // The size stored in both headers is the raw input length, not including the secure-image
         // header.
         this.FbImageHeader.FbHeader0.ImgSize = this.FbImageHeader.FbHeader1.ImgSize = (ulong) _inStream.Length;
         this.FbImageHeader.FbHeader0.PartName = this.FbImageHeader.FbHeader1.PartName = fileName;
         // Header writes go into a fixed 16384-byte buffer, so unwritten bytes stay zero.
-        this.FbImageHeader.ToStream(binaryWriter, (Stream) _fileStream);
+        this.FbImageHeader.ToStream(binaryWriter, _fileStream);
         output.Position = 0L;
         output.CopyTo(_writer.BaseStream);
       }

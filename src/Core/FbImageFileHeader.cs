@@ -1,5 +1,4 @@
 using System.IO;
-using FbFile;
 
 namespace FbFile.Core
 {
@@ -26,7 +25,7 @@ namespace FbFile.Core
     {
       var imageFileHeader = new FbImageFileHeader();
       if ((imageFileHeader.FbHeader0 = FbImgHeader.FromStream(_reader)) == null)
-        return (FbImageFileHeader) null;
+        return null;
       // The fixed 148-byte block follows the first 64-byte header, ending at 212; the second
       // header sits at 256.
       imageFileHeader.RsaHeader = _reader.ReadBytes(148);
@@ -35,7 +34,7 @@ namespace FbFile.Core
       // Only 20 bytes, a SHA-1 length, are read though the default buffer is 64 bytes.
       imageFileHeader.FbHash = _reader.ReadBytes(20);
       // The secure-image header always begins at the 16384-byte boundary.
-      _reader.BaseStream.Position = (long) imageFileHeader._sizeFbImageHeader;
+      _reader.BaseStream.Position = imageFileHeader._sizeFbImageHeader;
       return imageFileHeader;
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using FbFile;
 
 namespace FbFile.Core
 {
@@ -28,17 +27,17 @@ namespace FbFile.Core
       this.HashCount = count;
       this.ChunkSize = sizeChunk;
       this.PartName = name;
-      this.ImgSize = (ulong) sizeImg;
+      this.ImgSize = sizeImg;
       // Reserve length keeps the header at 64 bytes: version 1 has a 4-byte size plus 12, version
       // 2 an 8-byte size plus 8.
-      this.Rezerv = (int) ver == 1 ? new byte[12] : new byte[8];
+      this.Rezerv = ver == 1 ? new byte[12] : new byte[8];
     }
 
     internal static FbImgHeader FromStream(BinaryReader _reader)
     {
       var imgHeader = new FbImgHeader();
       if ((imgHeader.Magic = _reader.ReadUInt32()) != imgHeader._magicFbImg)
-        return (FbImgHeader) null;
+        return null;
       imgHeader.FbHeaderVersion = _reader.ReadUInt32();
       imgHeader.HashCount = _reader.ReadUInt32();
       imgHeader.ChunkSize = FileHelper.ReadReversalValue<uint>(_reader);
@@ -49,7 +48,7 @@ namespace FbFile.Core
       // Versions other than 1 and 2 throw instead of returning null.
       if (imgHeader.FbHeaderVersion == 1U)
       {
-        imgHeader.ImgSize = (ulong) _reader.ReadUInt32();
+        imgHeader.ImgSize = _reader.ReadUInt32();
         imgHeader.Rezerv = _reader.ReadBytes(12);
       }
       else if (imgHeader.FbHeaderVersion == 2U)
@@ -76,11 +75,11 @@ namespace FbFile.Core
       _writer.Write(Encoding.ASCII.GetBytes(this.PartName));
       _writer.BaseStream.Position = 32L + position;
       // Version 1 stores the size in 4 bytes, version 2 in 8, as FromStream reads them.
-      if ((int) this.FbHeaderVersion == 1)
+      if (this.FbHeaderVersion == 1)
         _writer.Write((uint) this.ImgSize);
       else
         _writer.Write(this.ImgSize);
-      _writer.Write(this.Rezerv, 0, (int) this.FbHeaderVersion == 1 ? 12 : 8);
+      _writer.Write(this.Rezerv, 0, this.FbHeaderVersion == 1 ? 12 : 8);
     }
   }
 }

@@ -21,15 +21,15 @@ namespace FbFile.Core
     {
       var secImgFile = new SecImgFile();
       if ((secImgFile.Header = SecImgHeader2.FromStream(_reader, _ver)) == null)
-        return (SecImgFile) null;
+        return null;
       secImgFile.OffsetRawImage = _reader.BaseStream.Position;
       // Skips the payload when it ends at or before the stream end; otherwise the signature is read
       // right after the header.
-      _reader.BaseStream.Position += _reader.BaseStream.Position + (long) secImgFile.Header.ImageLength <= _reader.BaseStream.Length ? secImgFile.Header.ImageLength : 0L;
+      _reader.BaseStream.Position += _reader.BaseStream.Position + secImgFile.Header.ImageLength <= _reader.BaseStream.Length ? secImgFile.Header.ImageLength : 0L;
       secImgFile.Crypto = _reader.ReadBytes((int) secImgFile.Header.SigLength);
       object extChunk;
       // Extension chunks are read until the stream ends, none parses or one marks the end.
-      while (_reader.BaseStream.Position < _reader.BaseStream.Length && (extChunk = (object) SignExtension.FromStream1(_reader)) != null)
+      while (_reader.BaseStream.Position < _reader.BaseStream.Length && (extChunk = SignExtension.FromStream1(_reader)) != null)
       {
         secImgFile.ListExtChunk.Add(extChunk);
         if ((extChunk as SignExtension).Is_End)

@@ -26,7 +26,7 @@ namespace FbFile.Core
     {
       SecImgHeader1 img1Header = new SecImgHeader1();
       if ((img1Header.Magic = _reader.ReadUInt32()) != img1Header._magicSecImg)
-        return (SecImgHeader1) null;
+        return null;
       // Trimming uses a one-element array of the default char, which is NUL, so only NUL padding
       // is removed.
       img1Header.CustName = Encoding.ASCII.GetString(_reader.ReadBytes(32), 0, 32).Trim(new char[1]);

@@ -47,7 +47,7 @@ namespace FbFile.Core
     {
       SecImgHeader2 secImgHeader2 = new SecImgHeader2();
       if ((secImgHeader2.Magic = _reader.ReadUInt32()) != secImgHeader2._magicSecImg)
-        return (SecImgHeader2) null;
+        return null;
       // The name field is a fixed 32 bytes; trailing NUL padding is trimmed, so the string is
       // shorter than 32 whenever padding exists.
       secImgHeader2.CustName = Encoding.ASCII.GetString(_reader.ReadBytes(32), 0, 32).Trim(new char[1]
@@ -57,7 +57,7 @@ namespace FbFile.Core
       secImgHeader2.ImgVersion = (ImageHeaderVers) _reader.ReadUInt32();
       // Version 1 and version 2 share the first 40 bytes and differ in the six words after
       // ImgVersion; any other version leaves those fields at zero.
-      if ((int) _ver == 1)
+      if (_ver == 1)
       {
         secImgHeader2.ImageLength = secImgHeader2.ImgLength = _reader.ReadUInt32();
         secImgHeader2.ImgOffset = _reader.ReadUInt32();
@@ -66,7 +66,7 @@ namespace FbFile.Core
         secImgHeader2.SignOffset = _reader.ReadUInt32();
         secImgHeader2.SigLength = secImgHeader2.SignLength = _reader.ReadUInt32();
       }
-      else if ((int) _ver == 2)
+      else if (_ver == 2)
       {
         secImgHeader2.SigLength = _reader.ReadUInt32();
         secImgHeader2.ImgOffset = _reader.ReadUInt32();
@@ -74,7 +74,7 @@ namespace FbFile.Core
         secImgHeader2.ExtHeaderLength = _reader.ReadUInt32();
         // The 64-bit length is stored high word first, each word little-endian as BinaryReader
         // reads it.
-        secImgHeader2.ImageLength = ((long) _reader.ReadUInt32() << 32) | (long) _reader.ReadUInt32();
+        secImgHeader2.ImageLength = ((long) _reader.ReadUInt32() << 32) | _reader.ReadUInt32();
       }
       return secImgHeader2;
     }
@@ -95,7 +95,7 @@ namespace FbFile.Core
       _writer.Write(this.ExtHeaderLength);
       // Splits ImageLength into high then low words, matching the order FromStream reads them.
       _writer.Write((uint) ((ulong) this.ImageLength >> 32));
-      _writer.Write((uint) (this.ImageLength & (long) uint.MaxValue));
+      _writer.Write((uint) (this.ImageLength & uint.MaxValue));
     }
   }
 }
