@@ -11,7 +11,7 @@ namespace FbFile.Core
         internal static ExtEndMark FromStream(BinaryReader _reader)
         {
             var obj = new ExtEndMark();
-            // Unlike SignExtension.FromStream1, a wrong magic returns null without rewinding the
+            // Unlike SignExtension.FromStream, a wrong magic returns null without rewinding the
             // stream.
             if ((obj.Magic = _reader.ReadUInt32()) != SignExtension._headerExtMagic) return null;
             obj.ExtType = (ExtHeaderType)_reader.ReadUInt32();

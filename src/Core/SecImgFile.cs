@@ -29,7 +29,7 @@ namespace FbFile.Core
       secImgFile.Crypto = _reader.ReadBytes((int) secImgFile.Header.SigLength);
       object extChunk;
       // Extension chunks are read until the stream ends, none parses or one marks the end.
-      while (_reader.BaseStream.Position < _reader.BaseStream.Length && (extChunk = SignExtension.FromStream1(_reader)) != null)
+      while (_reader.BaseStream.Position < _reader.BaseStream.Length && (extChunk = SignExtension.FromStream(_reader)) != null)
       {
         secImgFile.ListExtChunk.Add(extChunk);
         if ((extChunk as SignExtension).Is_End)

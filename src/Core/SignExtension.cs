@@ -36,7 +36,7 @@ namespace FbFile.Core
         /// Returns null and rewinds the four magic bytes when no record starts here. An unknown
         /// type returns a record with no body read, leaving the stream at the body start.
         /// </summary>
-        internal static SignExtension FromStream1(BinaryReader _reader)
+        internal static SignExtension FromStream(BinaryReader _reader)
         {
             var obj = new SignExtension();
             if ((obj.ExtMagic = _reader.ReadUInt32()) != _headerExtMagic)
