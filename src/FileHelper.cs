@@ -27,22 +27,22 @@ namespace FbFile
             CompressType compressType = CompressType.none;
             switch (_type)
             {
-                case 8708:
+                case (ushort)CompressType.lz4:
                     compressType = CompressType.lz4;
                     break;
-                case 19593:
+                case (ushort)CompressType.lzop:
                     compressType = CompressType.lzop;
                     break;
-                case 35615:
+                case (ushort)CompressType.gzip:
                     compressType = CompressType.gzip;
                     break;
-                case 14333:
+                case (ushort)CompressType.xz:
                     compressType = CompressType.xz;
                     break;
-                case 23106:
+                case (ushort)CompressType.bzip:
                     compressType = CompressType.bzip;
                     break;
-                case 93:
+                case (ushort)CompressType.lzma:
                     compressType = CompressType.lzma;
                     break;
             }
