@@ -21,12 +21,9 @@ namespace FbFile
         /// </summary>
         internal static CommandLineArgs FromListArgs(string[] args)
         {
-            var args1 = new CommandLineArgs();
-            string[] strArray = args[0].Split(new char[1]
-            {
-                ':'
-            }, 2);
-            switch (strArray[0])
+            var parsedArgs = new CommandLineArgs();
+            string[] keyParts = args[0].Split(':', 2);
+            switch (keyParts[0])
             {
                 case "-h":
                 case "--help":
@@ -34,20 +31,20 @@ namespace FbFile
                 case "/h":
                 case "/help":
                     // Help takes no further arguments; any that follow are ignored.
-                    args1.Mode = ModeTool.help;
+                    parsedArgs.Mode = ModeTool.help;
                     break;
                 case "pack":
-                    _SetParamPack(args1, args);
-                    args1.Mode = ModeTool.pack;
+                    _SetParamPack(parsedArgs, args);
+                    parsedArgs.Mode = ModeTool.pack;
                     break;
                 case "unpack":
-                    _SetParam_Unpack(args1, args);
-                    args1.Mode = ModeTool.unpack;
+                    _SetParam_Unpack(parsedArgs, args);
+                    parsedArgs.Mode = ModeTool.unpack;
                     break;
                 default:
                     return null;
             }
-            return args1;
+            return parsedArgs;
         }
 
         /// <summary>

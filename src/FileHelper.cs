@@ -14,8 +14,8 @@ namespace FbFile
         /// </summary>
         internal static long SetPosToPageSize(BinaryReader _reader, long pageSize)
         {
-            long num = _reader.BaseStream.Position / pageSize;
-            return _reader.BaseStream.Position % pageSize == 0L ? _reader.BaseStream.Position : (num + 1L) * pageSize;
+            long pages = _reader.BaseStream.Position / pageSize;
+            return _reader.BaseStream.Position % pageSize == 0L ? _reader.BaseStream.Position : (pages + 1L) * pageSize;
         }
 
         /// <summary>
@@ -95,10 +95,10 @@ namespace FbFile
         /// </summary>
         public static int ReversToInt(byte[] _data)
         {
-            var numArray = new byte[4];
+            var bytes = new byte[4];
             for (int index = 0; index < _data.Length; ++index)
-                numArray[index] = _data[_data.Length - index - 1];
-            return BitConverter.ToInt32(numArray, 0);
+                bytes[index] = _data[_data.Length - index - 1];
+            return BitConverter.ToInt32(bytes, 0);
         }
 
         /// <summary>
@@ -106,18 +106,18 @@ namespace FbFile
         /// </summary>
         public static int BytesToInt(byte[] _data)
         {
-            var numArray = new byte[4];
+            var bytes = new byte[4];
             for (int index = 0; index < _data.Length; ++index)
-                numArray[index] = _data[index];
-            return BitConverter.ToInt32(numArray, 0);
+                bytes[index] = _data[index];
+            return BitConverter.ToInt32(bytes, 0);
         }
 
         private static byte[] Reversal(byte[] data)
         {
-            var numArray = new byte[data.Length];
-            for (int index = 0; index < numArray.Length; ++index)
-                numArray[index] = data[data.Length - index - 1];
-            return numArray;
+            var reversed = new byte[data.Length];
+            for (int index = 0; index < reversed.Length; ++index)
+                reversed[index] = data[data.Length - index - 1];
+            return reversed;
         }
 
         /// <summary>
@@ -126,15 +126,15 @@ namespace FbFile
         public static T ReadReversalValue<T>(BinaryReader reader) where T : struct
         {
             int cb = Marshal.SizeOf(typeof(T));
-            IntPtr num = Marshal.AllocHGlobal(cb);
+            IntPtr pointer = Marshal.AllocHGlobal(cb);
             try
             {
-                Marshal.Copy(Reversal(reader.ReadBytes(cb)), 0, num, cb);
-                return (T)Marshal.PtrToStructure(num, typeof(T));
+                Marshal.Copy(Reversal(reader.ReadBytes(cb)), 0, pointer, cb);
+                return (T)Marshal.PtrToStructure(pointer, typeof(T));
             }
             finally
             {
-                Marshal.FreeHGlobal(num);
+                Marshal.FreeHGlobal(pointer);
             }
         }
 
@@ -146,17 +146,17 @@ namespace FbFile
         {
             int cb = Marshal.SizeOf(typeof(T));
             var destination = new byte[cb];
-            IntPtr num = Marshal.AllocHGlobal(cb);
+            IntPtr pointer = Marshal.AllocHGlobal(cb);
             try
             {
-                Marshal.StructureToPtr(item, num, false);
-                Marshal.Copy(num, destination, 0, cb);
-                Marshal.Copy(Reversal(destination), 0, num, cb);
-                return (T)Marshal.PtrToStructure(num, typeof(T));
+                Marshal.StructureToPtr(item, pointer, false);
+                Marshal.Copy(pointer, destination, 0, cb);
+                Marshal.Copy(Reversal(destination), 0, pointer, cb);
+                return (T)Marshal.PtrToStructure(pointer, typeof(T));
             }
             finally
             {
-                Marshal.FreeHGlobal(num);
+                Marshal.FreeHGlobal(pointer);
             }
         }
     }

@@ -17,7 +17,6 @@ namespace FbFile
         /// </summary>
         private static void Main(string[] args)
         {
-            DateTime now = DateTime.Now;
             try
             {
                 // Help is shown when no arguments are given or the first one is a help key.
@@ -47,8 +46,8 @@ namespace FbFile
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
             AssemblyName name = executingAssembly.GetName();
             string copyright = ((AssemblyCopyrightAttribute)executingAssembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false)[0]).Copyright;
-            string str = "\r\n======================================================\r\n   ********************************\r\n  *      {0}, version {1}.{2}       *\r\n  *  {3}  *\r\n   ********************************\r\n  Для запуска приложения используется командная\r\n строка следующего вида:\r\n     {0} key1 [key2] [key3] ... ,\r\n где:\r\n   key1 - ключ, который может иметь следующие значения:\r\n      /h (-h, /?,\r\n      /help, --help) - вызов справки;\r\n      unpack         - распаковка образа;\r\n      pack           - сборка образа;\r\n   key2  - имя файла образа для разборки или папки с\r\n           файлами образа для сборки;      \r\n   key3  - папка выгрузки файлов при разборке или имя\r\n           готового образа при сборке.\r\n=======================================================";
-            Console.WriteLine(string.Format(str, name.Name, name.Version.Major, name.Version.Minor, copyright));
+            string banner = "\r\n======================================================\r\n   ********************************\r\n  *      {0}, version {1}.{2}       *\r\n  *  {3}  *\r\n   ********************************\r\n  Для запуска приложения используется командная\r\n строка следующего вида:\r\n     {0} key1 [key2] [key3] ... ,\r\n где:\r\n   key1 - ключ, который может иметь следующие значения:\r\n      /h (-h, /?,\r\n      /help, --help) - вызов справки;\r\n      unpack         - распаковка образа;\r\n      pack           - сборка образа;\r\n   key2  - имя файла образа для разборки или папки с\r\n           файлами образа для сборки;      \r\n   key3  - папка выгрузки файлов при разборке или имя\r\n           готового образа при сборке.\r\n=======================================================";
+            Console.WriteLine(string.Format(banner, name.Name, name.Version.Major, name.Version.Minor, copyright));
             Console.WriteLine("");
             Console.WriteLine(" Press any key...");
             Console.Read();
@@ -88,9 +87,9 @@ namespace FbFile
                 {
                     // The packed image goes into a folder named after the output file, inside the
                     // output path.
-                    string str = Path.Combine(args.OutputPath, Path.GetFileNameWithoutExtension(args.OutputFileName));
-                    if (!Directory.Exists(str))
-                        Directory.CreateDirectory(str);
+                    string outputDir = Path.Combine(args.OutputPath, Path.GetFileNameWithoutExtension(args.OutputFileName));
+                    if (!Directory.Exists(outputDir))
+                        Directory.CreateDirectory(outputDir);
                     // The optional config is looked up as "cfg/<folder name>.cfg" under the
                     // input's directory.
                     if (File.Exists(Path.Combine(args.InputPath, "cfg", Path.GetFileName(args.InputPath) + ".cfg")))
@@ -101,9 +100,9 @@ namespace FbFile
                         }
                     }
                     // FileMode.Create truncates any existing output image.
-                    using (var fileStream2 = new FileStream(Path.Combine(str, Path.GetFileName(args.OutputFileName)), FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+                    using (var outputStream = new FileStream(Path.Combine(outputDir, Path.GetFileName(args.OutputFileName)), FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                     {
-                        using (BinaryWriter binaryWriter = new BinaryWriter(fileStream2))
+                        using (BinaryWriter binaryWriter = new BinaryWriter(outputStream))
                             _currentAppImage.ToStream(binaryWriter, fileStream, Path.GetFileNameWithoutExtension(args.OutputFileName));
                     }
                 }
@@ -122,12 +121,12 @@ namespace FbFile
                 _currentAppImage = FbImageFile.FromStream(new BinaryReader(fileStream));
                 if (_currentAppImage != null)
                 {
-                    using (var fileStream2 = new FileStream(Path.Combine(_dir, fileName), FileMode.Create, FileAccess.Write, FileShare.None))
+                    using (var outputStream = new FileStream(Path.Combine(_dir, fileName), FileMode.Create, FileAccess.Write, FileShare.None))
                     {
                         // Copies ImgSize bytes starting right after the secure-image header, so
                         // the payload keeps its original file name in the output folder.
                         fileStream.Position = _currentAppImage.FileImage.OffsetRawImage;
-                        fileStream.CopyData(fileStream2, _currentAppImage.FbImageHeader.FbHeader0.ImgSize);
+                        fileStream.CopyData(outputStream, _currentAppImage.FbImageHeader.FbHeader0.ImgSize);
                     }
                     Console.WriteLine(string.Format(" - FB-file {0} unpacked.", Path.GetFileName(args.InputFileName)));
                 }

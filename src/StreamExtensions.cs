@@ -21,15 +21,15 @@ namespace FbFile
                 throw new ArgumentException();
             if (bufferSize <= 0)
                 throw new ArgumentException();
-            var buffer1 = new byte[bufferSize];
+            var buffer = new byte[bufferSize];
             // Copies whole buffers, then the remainder; e.g. 10000 bytes with 4096 gives two full
             // reads and 1808. Each read waits for its full count, so only the source's end makes the
             // total shorter.
-            ulong num = length / (uint)buffer1.Length;
-            for (uint index = 0; index < num; ++index)
-                destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1, buffer1.Length, false));
-            int rest = (int)(length % (ulong)buffer1.Length);
-            destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1.AsSpan(0, rest), rest, false));
+            ulong fullBuffers = length / (uint)buffer.Length;
+            for (uint index = 0; index < fullBuffers; ++index)
+                destStream.Write(buffer, 0, srcStream.ReadAtLeast(buffer, buffer.Length, false));
+            int rest = (int)(length % (ulong)buffer.Length);
+            destStream.Write(buffer, 0, srcStream.ReadAtLeast(buffer.AsSpan(0, rest), rest, false));
         }
 
         public static void CopyData(this Stream srcStream, Stream destStream, ulong length, int offset, int bufferSize)
@@ -38,12 +38,12 @@ namespace FbFile
                 throw new ArgumentException();
             if (bufferSize <= 0)
                 throw new ArgumentException();
-            var buffer1 = new byte[bufferSize];
-            ulong num = length / (uint)buffer1.Length;
-            for (uint index = 0; index < num; ++index)
-                destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1, buffer1.Length, false));
-            int rest = (int)(length % (ulong)buffer1.Length);
-            destStream.Write(buffer1, 0, srcStream.ReadAtLeast(buffer1.AsSpan(0, rest), rest, false));
+            var buffer = new byte[bufferSize];
+            ulong fullBuffers = length / (uint)buffer.Length;
+            for (uint index = 0; index < fullBuffers; ++index)
+                destStream.Write(buffer, 0, srcStream.ReadAtLeast(buffer, buffer.Length, false));
+            int rest = (int)(length % (ulong)buffer.Length);
+            destStream.Write(buffer, 0, srcStream.ReadAtLeast(buffer.AsSpan(0, rest), rest, false));
         }
 
         public static long CopyDecompress(this Stream srcStream, Stream destStream, ulong length)
@@ -98,10 +98,10 @@ namespace FbFile
             if (bufferSize <= 0)
                 throw new ArgumentException();
             // The whole compressed block is buffered in memory, so length must fit in an int.
-            var memoryStream1 = new MemoryStream((int)length);
-            srcStream.CopyData(memoryStream1, length, bufferSize);
-            memoryStream1.Position = 0L;
-            using (var gzipStream = new GZipStream(memoryStream1, CompressionMode.Decompress, false))
+            var memoryStream = new MemoryStream((int)length);
+            srcStream.CopyData(memoryStream, length, bufferSize);
+            memoryStream.Position = 0L;
+            using (var gzipStream = new GZipStream(memoryStream, CompressionMode.Decompress, false))
                 gzipStream.CopyTo(destStream);
             // Returns the destination's total length, not just the bytes added by this call.
             return destStream.Length;
@@ -114,20 +114,19 @@ namespace FbFile
             if (bufferSize <= 0)
                 throw new ArgumentException();
             var buffer = new byte[bufferSize];
-            var memoryStream1 = new MemoryStream();
-            ulong num1 = length / (ulong)buffer.Length;
-            for (ulong index = 0; index < num1; ++index)
-                memoryStream1.Write(buffer, 0, srcStream.ReadAtLeast(buffer, buffer.Length, false));
+            var memoryStream = new MemoryStream();
+            ulong fullBuffers = length / (ulong)buffer.Length;
+            for (ulong index = 0; index < fullBuffers; ++index)
+                memoryStream.Write(buffer, 0, srcStream.ReadAtLeast(buffer, buffer.Length, false));
             int rest = (int)(length % (ulong)buffer.Length);
-            memoryStream1.Write(buffer, 0, srcStream.ReadAtLeast(buffer.AsSpan(0, rest), rest, false));
-            memoryStream1.Position = 0L;
+            memoryStream.Write(buffer, 0, srcStream.ReadAtLeast(buffer.AsSpan(0, rest), rest, false));
+            memoryStream.Position = 0L;
             long position = destStream.Position;
             // leaveOpen is true so the destination survives disposing the GZipStream, which
             // flushes the compressed tail before the size is measured.
             using (var gzipStream = new GZipStream(destStream, CompressionMode.Compress, true))
-                memoryStream1.CopyTo(gzipStream);
-            long num2 = destStream.Position - position;
-            return num2;
+                memoryStream.CopyTo(gzipStream);
+            return destStream.Position - position;
         }
     }
 }
