@@ -34,7 +34,6 @@ namespace FbFile.Core
       var _fileStream = new MemoryStream();
       this.FileImage.ToStream(new BinaryWriter(_fileStream), _inStream);
       _inStream.Position = _fileStream.Position = 0L;
-      this.FbImageHeader.FbHash = FileHelper.HashSum(CryptoHashType.SHA1, _fileStream);
       _inStream.Position = 0L;
       _fileStream.Position = 0L;
       byte[] buffer = new byte[this._headerSize];
